@@ -561,7 +561,7 @@ namespace Brimerel.MethodEditor.Freya.TopN
     [Category("dd-MS² / dd-SIM")]
     [DescriptionName("HCD (N)CE", typeof(UhmrDescriptions))]
     [RefreshProperties(RefreshProperties.All)]
-    [Editor(typeof(CollisionEnergyConverter), typeof(TypeConverter))]
+    [Editor(typeof(Editors.CollisionEnergyConverter), typeof(TypeConverter))]
     [DisplayName("HCD (N)CE")]
     public CollisionEnergies HcdEnergyMsMs
     {
@@ -706,8 +706,8 @@ namespace Brimerel.MethodEditor.Freya.TopN
     [NumericCheck("0", "ChargeExclusionMaskMaximum", 0)]
     [Category("dd Settings")]
     [DescriptionName("Charge exclusion")]
-    [Editor(typeof(ChargeSetEditor), typeof(UITypeEditor))]
-    [Editor(typeof(ChargeSetConverter), typeof(TypeConverter))]
+    [Editor(typeof(Editors.ChargeSetEditor), typeof(UITypeEditor))]
+    [Editor(typeof(Editors.ChargeSetConverter), typeof(TypeConverter))]
     [Lend(typeof(TopN_FullscanView), ParentCollect = true)]
     [DisplayName("Charge exclusion")]
     public int ChargeExclusionMask
