@@ -217,8 +217,6 @@ namespace Brimerel.MethodEditor.Generic
     public EnergyType Type { get; private set; }
     /// <summary>The energies.</summary>
     public decimal[] ToArray() { return (decimal[])m_energies.Clone(); }
-    /// <inheritdoc />
-    public override string ToString() { return string.Join(", ", m_energies) + (Type == EnergyType.Absolute ? " eV" : ""); }
   }
 
   /// <summary>Gives the help texts of the properties.</summary>

@@ -366,7 +366,7 @@ namespace Brimerel.MethodEditor.Generic
     /// <summary>Creates an image manager without an image at the given size.</summary>
     protected virtual void CreateNewImageManager(ISpan size) { ImageManager = new ImageManager(null, size); }
     /// <summary>Paints the node in the timeline.</summary>
-    public abstract void PaintItem(Graphics g, IActivityNode node, Region region, decimal scale);
+    public virtual void PaintItem(Graphics g, IActivityNode node, Region region, decimal scale) { }
     /// <summary>Paints the link between parent and child.</summary>
     public virtual void PaintLink(Graphics g, IActivityNode parent, IActivityNode child, Region region, decimal scale) { }
     /// <summary>Paints the icon of the node.</summary>
