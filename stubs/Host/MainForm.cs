@@ -21,6 +21,7 @@ namespace Brimerel.MethodEditor.Host
   {
     private readonly UhmrValues m_values = new UhmrValues(string.Empty, null);
     private readonly MethodDocument m_method;
+    private readonly object m_settings;
     private readonly ListBox m_templates = new ListBox { Dock = DockStyle.Top, Height = 80 };
     private readonly TreeView m_tree = new TreeView { Dock = DockStyle.Fill, ImageList = new ImageList { ImageSize = new Size(24, 12) } };
     private readonly PropertyGrid m_grid = new PropertyGrid { Dock = DockStyle.Fill };
@@ -39,6 +40,7 @@ namespace Brimerel.MethodEditor.Host
         nodes.AddRange(factory.GetNodes());
       }
       m_method = new MethodDocument(toolbox, nodes);
+      m_settings = m_values.GetSegmentSettingsUi(0, null);
       foreach (ToolTemplate template in nodes.OfType<ToolTemplate>()) m_templates.Items.Add(new Item(((PrometheusAction)template.Node).PublicName, template));
       m_templates.SelectedIndex = 0;
 
@@ -95,10 +97,10 @@ namespace Brimerel.MethodEditor.Host
       m_tree.Nodes.Clear();
       m_tree.ImageList.Images.Clear();
       TreeNode settings = m_tree.Nodes.Add("Global settings");
-      settings.Tag = m_values.GetSegmentSettingsUi(0, null);
+      settings.Tag = m_settings;
       foreach (PrometheusAction node in m_method.Experiments) m_tree.Nodes.Add(TreeNode(node));
       m_tree.ExpandAll();
-      m_tree.SelectedNode = m_tree.Nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(n.Nodes.Cast<TreeNode>())).FirstOrDefault(n => n.Tag == selected) ?? m_tree.SelectedNode;
+      m_tree.SelectedNode = m_tree.Nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(n.Nodes.Cast<TreeNode>())).FirstOrDefault(n => n.Tag == selected) ?? settings;
       m_timeline.Invalidate();
 
       StringBuilder report = new StringBuilder();
