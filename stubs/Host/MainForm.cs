@@ -101,6 +101,7 @@ namespace Brimerel.MethodEditor.Host
       foreach (PrometheusAction node in m_method.Experiments) m_tree.Nodes.Add(TreeNode(node));
       m_tree.ExpandAll();
       m_tree.SelectedNode = m_tree.Nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(n.Nodes.Cast<TreeNode>())).FirstOrDefault(n => n.Tag == selected) ?? settings;
+      m_grid.Refresh();
       m_timeline.Invalidate();
 
       StringBuilder report = new StringBuilder();

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Xml;
 using Brimerel.MethodEditor.Generic.Reporter;
@@ -543,7 +544,10 @@ namespace Brimerel.MethodEditor.Generic
     public abstract PrometheusAction Node { get; }
   }
 
-  /// <summary>Gives each view property the converter that its [Editor(typeof(X), typeof(TypeConverter))] names, as the editor does.</summary>
+  /// <summary>
+  /// Describes the views as the editor's grid does: a property's [Editor(typeof(X), typeof(TypeConverter))] gives its
+  /// converter X, [ShowIf] its visibility, and [NumericCheck] and [NumericSelection] how its number is shown and read.
+  /// </summary>
   public class ViewDescriptionProvider : TypeDescriptionProvider
   {
     /// <summary>Creates the provider over the reflected one.</summary>
@@ -552,24 +556,55 @@ namespace Brimerel.MethodEditor.Generic
     /// <inheritdoc />
     public override ICustomTypeDescriptor GetTypeDescriptor(Type objectType, object instance)
     {
-      return new ViewTypeDescriptor(base.GetTypeDescriptor(objectType, instance));
+      return new ViewTypeDescriptor(base.GetTypeDescriptor(objectType, instance), instance);
     }
+
+    /// <summary>The value of the view's property with the given name, public or not.</summary>
+    private static object Member(object view, string name)
+    {
+      return view.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view, null);
+    }
+
+    private static decimal Number(string text) { return decimal.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture); }
 
     private class ViewTypeDescriptor : CustomTypeDescriptor
     {
-      public ViewTypeDescriptor(ICustomTypeDescriptor parent) : base(parent) { }
+      private readonly object m_view;
+      public ViewTypeDescriptor(ICustomTypeDescriptor parent, object view) : base(parent) { m_view = view; }
       public override PropertyDescriptorCollection GetProperties() { return GetProperties(null); }
       public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)
       {
-        return new PropertyDescriptorCollection(base.GetProperties(attributes).Cast<PropertyDescriptor>().Select(p => (PropertyDescriptor)new ViewPropertyDescriptor(p)).ToArray());
+        return new PropertyDescriptorCollection(base.GetProperties(attributes).Cast<PropertyDescriptor>().Select(p => (PropertyDescriptor)new ViewPropertyDescriptor(p, m_view))
+          .Where(p => attributes == null || p.Attributes.Contains(attributes)).ToArray());
       }
     }
 
     private class ViewPropertyDescriptor : PropertyDescriptor
     {
       private readonly PropertyDescriptor m_inner;
+      private readonly object m_view;
       private TypeConverter m_converter;
-      public ViewPropertyDescriptor(PropertyDescriptor inner) : base(inner) { m_inner = inner; }
+      public ViewPropertyDescriptor(PropertyDescriptor inner, object view) : base(inner) { m_inner = inner; m_view = view; }
+
+      /// <summary>The property's attributes; it is browsable only while its [ShowIf] holds.</summary>
+      public override AttributeCollection Attributes
+      {
+        get
+        {
+          ShowIfAttribute showIf = (ShowIfAttribute)m_inner.Attributes[typeof(ShowIfAttribute)];
+          return showIf == null || m_view == null || Shows(showIf) ? m_inner.Attributes : AttributeCollection.FromExisting(m_inner.Attributes, BrowsableAttribute.No);
+        }
+      }
+
+      private bool Shows(ShowIfAttribute showIf)
+      {
+        string value = Convert.ToString(Member(m_view, showIf.PropertyName), CultureInfo.InvariantCulture);
+        decimal left, right;
+        int comparison = decimal.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out left) && decimal.TryParse(showIf.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out right)
+          ? left.CompareTo(right) : string.Compare(value, showIf.Value, StringComparison.OrdinalIgnoreCase);
+        return showIf.Comparison == ShowIfComparison.Equal ? comparison == 0 : showIf.Comparison == ShowIfComparison.NotEqual ? comparison != 0 : comparison > 0;
+      }
+
       public override TypeConverter Converter
       {
         get
@@ -577,7 +612,10 @@ namespace Brimerel.MethodEditor.Generic
           if (m_converter == null)
           {
             EditorAttribute editor = m_inner.Attributes.OfType<EditorAttribute>().FirstOrDefault(e => Type.GetType(e.EditorBaseTypeName) == typeof(TypeConverter));
-            m_converter = editor != null ? (TypeConverter)Activator.CreateInstance(Type.GetType(editor.EditorTypeName), true) : m_inner.Converter;
+            NumericCheckAttribute check = (NumericCheckAttribute)m_inner.Attributes[typeof(NumericCheckAttribute)];
+            NumericSelectionAttribute[] selections = m_inner.Attributes.OfType<NumericSelectionAttribute>().OrderBy(a => Number(a.Value)).ToArray();
+            m_converter = editor != null ? (TypeConverter)Activator.CreateInstance(Type.GetType(editor.EditorTypeName), true)
+              : check != null || selections.Length > 0 ? new NumericConverter(m_view, PropertyType, check, selections) : m_inner.Converter;
           }
           return m_converter;
         }
@@ -590,6 +628,88 @@ namespace Brimerel.MethodEditor.Generic
       public override void ResetValue(object component) { }
       public override void SetValue(object component, object value) { m_inner.SetValue(component, value); }
       public override bool ShouldSerializeValue(object component) { return false; }
+    }
+
+    /// <summary>Shows and reads the number of a view property as its [NumericCheck] and [NumericSelection] describe.</summary>
+    private class NumericConverter : TypeConverter
+    {
+      private readonly object m_view;
+      private readonly Type m_type;
+      private readonly NumericCheckAttribute m_check;
+      private readonly NumericSelectionAttribute[] m_selections;
+      private readonly IList<IUnit> m_units;
+
+      public NumericConverter(object view, Type type, NumericCheckAttribute check, NumericSelectionAttribute[] selections)
+      {
+        m_view = view; m_type = Nullable.GetUnderlyingType(type) ?? type; m_check = check; m_selections = selections;
+        m_units = Unit.ParseUnits(check != null && check.Units != null ? check.Units : "");
+      }
+
+      private decimal Limit(string limit)
+      {
+        decimal ret_val;
+        return decimal.TryParse(limit, NumberStyles.Float, CultureInfo.InvariantCulture, out ret_val) ? ret_val : Convert.ToDecimal(Member(m_view, limit));
+      }
+
+      /// <summary>The texts that stand for values, in the order in which they are read and shown: substitutes, the minimum's texts, the selections.</summary>
+      private List<KeyValuePair<string, decimal>> Texts(CultureInfo culture)
+      {
+        List<KeyValuePair<string, decimal>> ret_val = new List<KeyValuePair<string, decimal>>();
+        if (m_check != null && m_check.Substitutes != null)
+        {
+          foreach (string[] pair in m_check.Substitutes.Split(';').Select(s => s.Split('='))) ret_val.Add(new KeyValuePair<string, decimal>(pair[0], Number(pair[1])));
+        }
+        if (m_check != null && m_check.MinimumSubstitutes != null)
+        {
+          foreach (string text in m_check.MinimumSubstitutes.Split(';')) ret_val.Add(new KeyValuePair<string, decimal>(text, Limit(m_check.Minimum)));
+        }
+        foreach (NumericSelectionAttribute selection in m_selections)
+        {
+          ret_val.Add(new KeyValuePair<string, decimal>(string.Format(culture, selection.Text, Number(selection.Value), m_units[0].Name).Trim(), Number(selection.Value)));
+        }
+        return ret_val;
+      }
+
+      private string Format(decimal value, CultureInfo culture)
+      {
+        int digits = m_check != null ? m_check.FractionalDigits : 0;
+        return value.ToString(m_check != null && m_check.Format == "e+" ? "0." + new string('0', digits) + "e+00" : "F" + digits, culture);
+      }
+
+      public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) { return sourceType == typeof(string); }
+      public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType) { return destinationType == typeof(string); }
+
+      public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+      {
+        if (destinationType != typeof(string) || value == null) return base.ConvertTo(context, culture, value, destinationType);
+        culture = culture ?? CultureInfo.CurrentCulture;
+        decimal number = Convert.ToDecimal(value);
+        foreach (KeyValuePair<string, decimal> text in Texts(culture)) if (text.Value == number) return text.Key;
+        return Format(number, culture);
+      }
+
+      public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+      {
+        string text = value as string;
+        if (text == null) return base.ConvertFrom(context, culture, value);
+        culture = culture ?? CultureInfo.CurrentCulture;
+        text = text.Trim();
+        foreach (KeyValuePair<string, decimal> pair in Texts(culture)) if (string.Equals(pair.Key, text, StringComparison.CurrentCultureIgnoreCase)) return Convert.ChangeType(pair.Value, m_type);
+        decimal number = Math.Round(Unit.ParseValue(text, m_units, culture), m_check != null ? m_check.FractionalDigits : 0, MidpointRounding.AwayFromZero);
+        if (m_check == null && !m_selections.Any(s => Number(s.Value) == number)) throw new ArgumentException("'" + text + "' is not one of the offered values.", "value");
+        if (m_check != null && (number < Limit(m_check.Minimum) || number > Limit(m_check.Maximum)))
+        {
+          throw new ArgumentOutOfRangeException("value", "'" + text + "' lies outside " + Format(Limit(m_check.Minimum), culture) + " to " + Format(Limit(m_check.Maximum), culture) + ".");
+        }
+        return Convert.ChangeType(number, m_type);
+      }
+
+      public override bool GetStandardValuesSupported(ITypeDescriptorContext context) { return m_selections.Length > 0; }
+      public override bool GetStandardValuesExclusive(ITypeDescriptorContext context) { return m_check == null; }
+      public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
+      {
+        return new StandardValuesCollection(m_selections.Select(s => Convert.ChangeType(Number(s.Value), m_type)).ToArray());
+      }
     }
   }
   #endregion

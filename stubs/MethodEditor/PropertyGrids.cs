@@ -1,6 +1,6 @@
 // Stand-in for the method editor host's library Brimerel.MethodEditor.Link.PropertyGrids (and
-// Brimerel.MethodEditor.Generic.PropertyGrids): the grid attributes, kept as plain data, and the range
-// presenters that show and read ranges as text.
+// Brimerel.MethodEditor.Generic.PropertyGrids): the grid attributes (the view description in Generic.cs
+// honours ShowIf, NumericCheck and NumericSelection), and the range presenters that show and read ranges as text.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -261,12 +261,7 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
     {
       IValueReplacement replacement = replacements.FirstOrDefault(r => string.Equals(r.Text, text.Trim(), StringComparison.CurrentCultureIgnoreCase));
       if (replacement != null) return replacement.Value;
-      Match match = Regex.Match(text, @"^\s*([-+]?[\d.,]+)\s*(\S*)\s*$");
-      decimal value;
-      if (!match.Success || !decimal.TryParse(match.Groups[1].Value, NumberStyles.Number, culture, out value)) throw new FormatException("'" + text + "' is not a number.");
-      IUnit unit = m_units.FirstOrDefault(u => string.Equals(u.Name, match.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
-      if (unit == null && match.Groups[2].Value.Length > 0) throw new FormatException("'" + match.Groups[2].Value + "' is not a known unit.");
-      return Math.Round(value * (unit != null ? unit.Factor : 1m), m_fractions);
+      return Math.Round(Unit.ParseValue(text, m_units, culture), m_fractions);
     }
 
     /// <inheritdoc />

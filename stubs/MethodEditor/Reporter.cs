@@ -43,12 +43,12 @@ namespace Brimerel.MethodEditor.Generic.Reporter
     }
     /// <summary>Reports a property of a view, or of a node's view, with its limits.</summary>
     public void AddValue(object source, string property, PrometheusElements element, decimal minimum, decimal maximum) { AddValue(source, property, element); }
-    /// <summary>Reports a value handed in; where none is, the property's own.</summary>
+    /// <summary>Reports a value handed in, shown as the property shows it; where none is, the property's own.</summary>
     public void AddValue(object source, string property, decimal? value, decimal? backupValue, decimal? minimum = null, decimal? maximum = null)
     {
       object view;
       PropertyDescriptor descriptor = Find(source, property, out view);
-      Write(descriptor.DisplayName, value.HasValue ? value.Value.ToString(Culture) : descriptor.Converter.ConvertToString(null, Culture, descriptor.GetValue(view)));
+      Write(descriptor.DisplayName, descriptor.Converter.ConvertToString(null, Culture, value.HasValue ? value.Value : descriptor.GetValue(view)));
     }
     /// <summary>Reports a value as its display text.</summary>
     public void AddValue(object source, string property, string displayValue, string displayBackup, string value, string backupValue)

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link.Data;
@@ -264,6 +265,17 @@ namespace Brimerel.MethodEditor.Link.Toolbox.Serialization
         ret_val.Add(new Unit(pair[0].Trim(), pair.Length > 1 ? decimal.Parse(pair[1], CultureInfo.InvariantCulture) : 1m));
       }
       return ret_val;
+    }
+
+    /// <summary>Reads a number with an optional unit of units, such as "0.5 s", in the first unit of the list.</summary>
+    public static decimal ParseValue(string text, IList<IUnit> units, CultureInfo culture)
+    {
+      Match match = Regex.Match(text, @"^\s*([-+]?[\d.,]+(?:[eE][-+]?\d+)?)\s*(\S*)\s*$");
+      decimal value;
+      if (!match.Success || !decimal.TryParse(match.Groups[1].Value, NumberStyles.Number | NumberStyles.AllowExponent, culture, out value)) throw new FormatException("'" + text + "' is not a number.");
+      IUnit unit = units.FirstOrDefault(u => string.Equals(u.Name, match.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
+      if (unit == null && match.Groups[2].Value.Length > 0) throw new FormatException("'" + match.Groups[2].Value + "' is not a known unit.");
+      return value * (unit != null ? unit.Factor : 1m);
     }
   }
 

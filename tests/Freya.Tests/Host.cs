@@ -8,6 +8,10 @@ using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Management;
 using Brimerel.MethodEditor.Link.Toolbox;
+using Xunit;
+
+// One thread, as in the editor: the runtime's first lookup of a type's description provider is not thread-safe.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Freya.Tests
 {

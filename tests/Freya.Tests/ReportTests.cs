@@ -23,9 +23,9 @@ namespace Freya.Tests
       Assert.Equal(new[]
       {
         "General: Runtime = 0-5 min", "General: Polarity = Positive",
-        "Desolvation / Fragmentation: In-source CID = 0", "Desolvation / Fragmentation: IST Desolvation = -10",
-        "Full MS / SIM: Microscans = 1", "Full MS / SIM: Resolution = 50000", "Full MS / SIM: AGC target = 1000000",
-        "Full MS / SIM: Maximum IT = 200", "Full MS / SIM: Scan range = 2000-10000 m/z", "Full MS / SIM: Isolation range = Off"
+        "Desolvation / Fragmentation: In-source CID = Off", "Desolvation / Fragmentation: IST Desolvation = -10",
+        "Full MS / SIM: Microscans = 1", "Full MS / SIM: Resolution = 50,000", "Full MS / SIM: AGC target = 1e6",
+        "Full MS / SIM: Maximum IT = 200 ms", "Full MS / SIM: Scan range = 2000-10000 m/z", "Full MS / SIM: Isolation range = Off"
       }, Report(node));
     }
 
@@ -37,15 +37,16 @@ namespace Freya.Tests
       Grid.Set(Grid.View((PrometheusAction)node.Children[0]), "Charge exclusion", "1, 3");
       string[] lines = Report(node);
 
-      Assert.DoesNotContain("Full MS / SIM: AGC target = 1000000", lines);
+      Assert.DoesNotContain("Full MS / SIM: AGC target = 1e6", lines);
       Assert.Contains("General: Default charge state = 10", lines);
       Assert.Contains("dd-MS² / dd-SIM: Loop count = 5", lines);
       Assert.Contains("dd-MS² / dd-SIM: HCD (N)CE = 30.0 eV", lines);
-      Assert.Contains("dd Settings: Intensity threshold = 0.0", lines);
+      Assert.Contains("dd Settings: Intensity threshold = auto", lines);
+      Assert.Contains("dd Settings: Minimum AGC target = 1.00e+06", lines);
       Assert.Contains("dd Settings: Charge exclusion = 1, 3", lines);
 
       Grid.Set(Grid.View(node), "IST Desolvation", "0");
-      Assert.Contains("Full MS / SIM: AGC target = 1000000", Report(node));
+      Assert.Contains("Full MS / SIM: AGC target = 1e6", Report(node));
     }
 
     [Fact]
