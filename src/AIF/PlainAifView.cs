@@ -293,7 +293,7 @@ namespace Brimerel.MethodEditor.Freya.AIF
 		NumericSelection(100000, "{0:0e0}"), NumericSelection(200000, "{0:0e0}"),
 		NumericSelection(500000, "{0:0e0}"), NumericSelection(1000000, "{0:0e0}"),
 		NumericSelection(3000000, "{0:0e0}"), NumericSelection(5000000, "{0:0e0}"),
-		Lend(typeof(PlainAifView), ParentCollect = true), ShowIf("Desolvation", ShowIfComparison.Greater, "0")]
+		Lend(typeof(PlainAifView), ParentCollect = true), ShowIf("Desolvation", ShowIfComparison.NotEqual, "0")]
 		public int AgcTarget
 		{
 			get { return m_parent.AgcTarget; }

@@ -602,7 +602,7 @@ namespace Brimerel.MethodEditor.Generic
         decimal left, right;
         int comparison = decimal.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out left) && decimal.TryParse(showIf.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out right)
           ? left.CompareTo(right) : string.Compare(value, showIf.Value, StringComparison.OrdinalIgnoreCase);
-        return showIf.Comparison == ShowIfComparison.Equal ? comparison == 0 : showIf.Comparison == ShowIfComparison.NotEqual ? comparison != 0 : comparison > 0;
+        return showIf.Comparison == ShowIfComparison.Equal ? comparison == 0 : comparison != 0;
       }
 
       public override TypeConverter Converter

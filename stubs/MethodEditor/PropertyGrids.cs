@@ -120,9 +120,7 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
     /// <summary>Equal.</summary>
     Equal,
     /// <summary>Not equal.</summary>
-    NotEqual,
-    /// <summary>Greater.</summary>
-    Greater
+    NotEqual
   }
 
   /// <summary>Shows a property only while a member has a value.</summary>

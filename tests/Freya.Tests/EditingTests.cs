@@ -119,6 +119,7 @@ namespace Freya.Tests
       Grid.Set(view, "Microscans", "2");
       Assert.Contains("Microscans", Shown(view));
 
+      Assert.Equal(new[] { "AgcTarget" }, Shown(aifView).Where(n => n.StartsWith("AgcTarget")));
       Grid.Set(aifView, "IST Desolvation", "20");
       Assert.Contains("AgcTarget", Shown(aifView));
       Grid.Set(aifView, "IST Desolvation", "0");
