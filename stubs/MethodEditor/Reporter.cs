@@ -35,12 +35,7 @@ namespace Brimerel.MethodEditor.Generic.Reporter
     /// <summary>Reports a property of the view with its limits.</summary>
     public void AddValue(string property, PrometheusElements element, decimal minimum, decimal maximum) { AddValue(Source, property, element); }
     /// <summary>Reports a property of a view, or of a node's view.</summary>
-    public void AddValue(object source, string property, PrometheusElements element)
-    {
-      object view;
-      PropertyDescriptor descriptor = Find(source, property, out view);
-      Write(descriptor.DisplayName, descriptor.Converter.ConvertToString(null, Culture, descriptor.GetValue(view)));
-    }
+    public void AddValue(object source, string property, PrometheusElements element) { AddValue(source, property, (decimal?)null, null); }
     /// <summary>Reports a property of a view, or of a node's view, with its limits.</summary>
     public void AddValue(object source, string property, PrometheusElements element, decimal minimum, decimal maximum) { AddValue(source, property, element); }
     /// <summary>Reports a value handed in, shown as the property shows it; where none is, the property's own.</summary>
