@@ -171,8 +171,9 @@ namespace Brimerel.MethodEditor.Freya
 
       set
       {
-        // Setting exactly the minimum stores the -1 marker, so it round-trips with the GUI getter.
-        base.MaxInjectTime = ( value == MaxInjectTimeMinimum ) ? -1m : value;
+        // Setting exactly the minimum, or the 0 of the offered "auto" selection, stores the -1
+        // marker, so it round-trips with the GUI getter.
+        base.MaxInjectTime = ( value == MaxInjectTimeMinimum || value == 0m ) ? -1m : value;
       }
     }
 

@@ -797,8 +797,10 @@ namespace Brimerel.MethodEditor.Freya
       IToolbox store = this.m_toolbox; // Do not touch the toolbox.
       // The new instance resets this one to its defaults before loading, so values missing from
       // the file do not keep their old values.
-      UhmrValues snapShot = new UhmrValues(this.SystemTemplatePath, this.InstrumentProperties);
-      snapShot.CopyTo(this);
+      using (UhmrValues snapShot = new UhmrValues(this.SystemTemplatePath, this.InstrumentProperties))
+      {
+        snapShot.CopyTo(this);
+      }
       this.m_toolbox = store;
 
       // Load sets come before the license check and the settings, which may depend on them.

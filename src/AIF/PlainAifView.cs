@@ -229,7 +229,7 @@ namespace Brimerel.MethodEditor.Freya.AIF
 				int transientTime = 5600000 / m_parent.Resolution;
 				// The limit is the smaller of 20000 / MaxInjectTime (rounded) and the transient
 				// time, but never below 20. Example: MaxInjectTime 100 and stored resolution 70000
-				// give min(200, 80) = 80. A MaxInjectTime of zero ("auto") makes the decimal
+				// give min(200, 80) = 80. A MaxInjectTime of zero makes the decimal
 				// division throw.
 				return Math.Max(Math.Min((int)Math.Round((decimal)20000 / m_parent.MaxInjectTime, 0, MidpointRounding.AwayFromZero), transientTime), MinimumMicroScanTransientTime);
 			}

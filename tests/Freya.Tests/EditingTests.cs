@@ -34,6 +34,9 @@ namespace Freya.Tests
       Grid.Set(view, "Maximum IT", "auto");
       Assert.Equal(-1m, node.GetType().GetProperty("MaxInjectTimeAuto").GetValue(node));
       Assert.Equal("auto", Grid.Get(view, "Maximum IT"));
+      PropertyDescriptor maxIt = Grid.Property(view, "Maximum IT");
+      maxIt.SetValue(view, maxIt.Converter.GetStandardValues().Cast<object>().First());
+      Assert.Equal(-1m, node.GetType().GetProperty("MaxInjectTimeAuto").GetValue(node));
 
       Assert.ThrowsAny<ArgumentException>(() => Grid.Set(view, "Scan range", "100-500"));
       Assert.Equal("2000-10000 m/z", Grid.Get(view, "Scan range"));
