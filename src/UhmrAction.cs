@@ -39,18 +39,18 @@ namespace Brimerel.MethodEditor.Freya
         {
           // In positive polarity the source may exceed desolvation by at most 300, for example
           // desolvation -10 allows a source of up to 290.
-          if(sourceVoltage-this.DesolvationVoltage>300)
+          if(sourceVoltage-this.DesolvationVoltage>UhmrValues.MaximumSourceVoltageDifferences)
           {
             // The source is clamped so the difference is exactly 300 and the desolvation voltage
             // keeps its value.
-            this.SourceEnergy = 300+this.DesolvationVoltage;
+            this.SourceEnergy = UhmrValues.MaximumSourceVoltageDifferences+this.DesolvationVoltage;
           }
         }
-        else if(sourceVoltage+this.DesolvationVoltage>300)
+        else if(sourceVoltage+this.DesolvationVoltage>UhmrValues.MaximumSourceVoltageDifferences)
         {
           // In negative polarity the sum of the two values may not exceed 300, for example
           // desolvation 100 allows a source of up to 200.
-          this.SourceEnergy = 300-this.DesolvationVoltage;
+          this.SourceEnergy = UhmrValues.MaximumSourceVoltageDifferences-this.DesolvationVoltage;
         }
       }
       else
@@ -58,18 +58,18 @@ namespace Brimerel.MethodEditor.Freya
         // The source voltage change lead to invalid results; fix the desolvation one.
         if(this.Polarity==InstrumentPolarity.Positive)
         {
-          if(sourceVoltage-this.DesolvationVoltage>300)
+          if(sourceVoltage-this.DesolvationVoltage>UhmrValues.MaximumSourceVoltageDifferences)
           {
             // The source is rounded to whole volts first, for example a source of 250.5 rounds to
             // 251 and gives a desolvation of -49.
-            this.DesolvationVoltage = Math.Round(sourceVoltage,0,MidpointRounding.AwayFromZero)-300;
+            this.DesolvationVoltage = Math.Round(sourceVoltage,0,MidpointRounding.AwayFromZero)-UhmrValues.MaximumSourceVoltageDifferences;
           }
         }
-        else if(sourceVoltage+this.DesolvationVoltage>300)
+        else if(sourceVoltage+this.DesolvationVoltage>UhmrValues.MaximumSourceVoltageDifferences)
         {
           // For example, a source of 320 gives a desolvation of -20, which makes the sum exactly
           // 300.
-          this.DesolvationVoltage = 300-Math.Round(sourceVoltage,0,MidpointRounding.AwayFromZero);
+          this.DesolvationVoltage = UhmrValues.MaximumSourceVoltageDifferences-Math.Round(sourceVoltage,0,MidpointRounding.AwayFromZero);
         }
       }
     }

@@ -46,11 +46,11 @@ namespace Brimerel.MethodEditor.Freya
       ret_val.Add(new HiddenTool(new PlainFullscan(this.Toolbox, settings)));
       // Each scan type is added twice, once hidden and once as a UHMR template, and each entry
       // gets its own new instance.
-      ret_val.Add(new ToolTemplate(new PlainFullscan(this.Toolbox, settings), "UHMR"));
+      ret_val.Add(new ToolTemplate(new PlainFullscan(this.Toolbox, settings), PlainFullscan.Templates));
 
       // Plain AIF Scan
       ret_val.Add( new HiddenTool( new PlainAif( this.Toolbox, settings ) ) );
-      ret_val.Add( new ToolTemplate( new PlainAif( this.Toolbox, settings ), "UHMR" ) );
+      ret_val.Add( new ToolTemplate( new PlainAif( this.Toolbox, settings ), PlainAif.Templates ) );
 
       // TopN Full Scan and TopN MsMs
       ret_val.Add(new HiddenTool(new TopN_Fullscan(this.Toolbox, settings)));
@@ -64,7 +64,7 @@ namespace Brimerel.MethodEditor.Freya
       this.Toolbox.EstablishLink(tn_fs, ds_ms, null);
 
        // TopN Template
-      ToolTemplate tn_template = new ToolTemplate(tn_fs, "UHMR" );
+      ToolTemplate tn_template = new ToolTemplate(tn_fs, TopN_Fullscan.Templates );
       ret_val.Add(tn_template);
 
       return ret_val;

@@ -710,7 +710,7 @@ namespace Brimerel.MethodEditor.Freya
     {
       get
       {
-        return CollisionEnergyMode.Absolute;
+        return CollisionEnergyModeDefaultConst;
       }
     }
 

@@ -103,7 +103,7 @@ namespace Brimerel.MethodEditor.Freya.AIF {
         Resolution = 70000;
         AgcTarget = 1000000;
         MaxInjectTime = 200;
-        DesolvationVoltage = -10M;
+        DesolvationVoltage = UhmrValues.DefaultDesolvation;
         MassRange.Set(2000, 10000);
         // The range -1..-1 is the one the isolation presenter displays as "Off".
         IsolationRange.Set(-1, -1);

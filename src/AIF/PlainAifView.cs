@@ -187,7 +187,7 @@ namespace Brimerel.MethodEditor.Freya.AIF
 		/// property up by name.
 		/// </summary>
 		[Browsable(false)]
-		internal decimal DefaultValueHcd { get { return 100; } }
+		internal decimal DefaultValueHcd { get { return PlainAif.DefaultCe; } }
 
 		/// <summary>
 		/// Gets or sets the HCD energies.

@@ -89,7 +89,7 @@ namespace Brimerel.MethodEditor.Freya.FS {
         Resolution = 70000;
         AgcTarget = 1000000;
         MaxInjectTime = 200;
-        DesolvationVoltage = -10M;
+        DesolvationVoltage = UhmrValues.DefaultDesolvation;
         // Resolution here is the stored value; the grid shows it multiplied by 5/7, so 70000
         // appears as 50,000.
         MassRange.Set(2000, 10000);

@@ -292,7 +292,7 @@ namespace Brimerel.MethodEditor.Freya.TopN
 
         AgcTarget = 1000000;
         MaxInjectTime = 200;
-        DesolvationVoltage = -10;
+        DesolvationVoltage = UhmrValues.DefaultDesolvation;
         MassRange.Set(2000, 10000);
         // The range -1..-1 is the isolation setting that the view shows as "Off".
         IsolationRange.Set(-1, -1); // Isolation Off by default

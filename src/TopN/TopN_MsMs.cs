@@ -191,7 +191,7 @@ namespace Brimerel.MethodEditor.Freya.TopN
       using(GetDelayedUpdate())
       {
         base.New();
-        HcdEnergies = new CollisionEnergies(InstrumentValues, new[] { 30m});
+        HcdEnergies = new CollisionEnergies(InstrumentValues, new[] { DefaultNce });
         Resolution = 70000;
         AgcTarget = 1000000;
         MaxInjectTime = 200m;
