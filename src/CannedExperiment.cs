@@ -67,8 +67,7 @@ namespace Brimerel.MethodEditor.Freya
     {
       get
       {
-        Image ret_val = m_defaultImage;
-        return ret_val;
+        return m_defaultImage;
       }
     }
 
@@ -80,8 +79,7 @@ namespace Brimerel.MethodEditor.Freya
     {
       get
       {
-        IImageManager ret_val = ImageManager;
-        return ret_val;
+        return ImageManager;
       }
 
       set

@@ -118,7 +118,7 @@ namespace Brimerel.MethodEditor.Freya.AIF
 			// A fresh presenter range is built from the parent's runtime on every read, so the
 			// grid always reflects the stored value.
 			get { return m_timeFactory.CreateFrom(m_parent.Runtime); }
-			set { m_parent.Runtime.Set((IUiRange)value); }
+			set { m_parent.Runtime.Set(value); }
 		}
 
 		#endregion // Top-level properties
@@ -158,10 +158,9 @@ namespace Brimerel.MethodEditor.Freya.AIF
 		{
 			get
 			{
-				decimal? i = m_parent.SourceEnergyGui;
 				// A null source energy is shown as 0, which the NumericCheck minimum then displays
 				// as "Off".
-				return i.HasValue ? i.GetValueOrDefault() : 0;
+				return m_parent.SourceEnergyGui ?? 0;
 			}
 			set { m_parent.SourceEnergyGui = value; }
 		}
@@ -231,7 +230,7 @@ namespace Brimerel.MethodEditor.Freya.AIF
 				// time, but never below 20. Example: MaxInjectTime 100 and stored resolution 70000
 				// give min(200, 80) = 80. A MaxInjectTime of zero makes the decimal
 				// division throw.
-				return Math.Max(Math.Min((int)Math.Round((decimal)20000 / m_parent.MaxInjectTime, 0, MidpointRounding.AwayFromZero), transientTime), MinimumMicroScanTransientTime);
+				return Math.Max(Math.Min((int)Math.Round(20000m / m_parent.MaxInjectTime, 0, MidpointRounding.AwayFromZero), transientTime), MinimumMicroScanTransientTime);
 			}
 		}
 
@@ -272,7 +271,7 @@ namespace Brimerel.MethodEditor.Freya.AIF
 			// the smaller value. Example: stored 70000 displays as 50000, and entering 50000
 			// stores 70000. Rounding away from zero on both sides keeps each listed selection
 			// stable across a round trip.
-			get { return Math.Round(((decimal)m_parent.Resolution)*0.7142857142857142857142857143M, 0, MidpointRounding.AwayFromZero); }
+			get { return Math.Round(m_parent.Resolution*0.7142857142857142857142857143M, 0, MidpointRounding.AwayFromZero); }
 			set
 			{
 				// Microscans is reclamped after storing, because MaxMicroscans depends on the new

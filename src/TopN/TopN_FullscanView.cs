@@ -274,7 +274,7 @@ namespace Brimerel.MethodEditor.Freya.TopN
       {
         // The grid shows the node resolution scaled by 0.7142857 (5/7) and rounded half away from
         // zero: a stored 70000 shows as 50000, and a stored 280000 shows as 200000.
-        return Math.Round((Decimal)m_parent.Resolution * 0.7142857142857142857142857143m, 0, MidpointRounding.AwayFromZero);
+        return Math.Round(m_parent.Resolution * 0.7142857142857142857142857143m, 0, MidpointRounding.AwayFromZero);
       }
       set
       {

@@ -37,7 +37,7 @@ namespace Brimerel.MethodEditor.Freya.TopN
       // 3600 s.
       IList<IUnit> units = this.m_parent.Toolbox.CreateUnitList("s;ms=0.001;min=60;h=3600");
       // A zero value is shown as a dash instead of a number.
-      IList<IValueReplacement> minimumReplacements = new List<IValueReplacement>(new IValueReplacement[1]
+      IList<IValueReplacement> minimumReplacements = new List<IValueReplacement>(new IValueReplacement[]
       {
         new ValueReplacement("―", 0.0M)
       });
@@ -148,9 +148,8 @@ namespace Brimerel.MethodEditor.Freya.TopN
     {
       get
       {
-        decimal? sourceEnergyGui = this.m_parent.SourceEnergyGui;
         // Null from the parent is shown as 0, which the grid displays as "Off".
-        return new decimal?(sourceEnergyGui.HasValue ? sourceEnergyGui.GetValueOrDefault() : 0.0M);
+        return this.m_parent.SourceEnergyGui ?? 0.0M;
       }
       set
       {
@@ -268,11 +267,11 @@ namespace Brimerel.MethodEditor.Freya.TopN
       {
         // Caps microscans by resolution: internal resolution 56000 gives 5600000 / 56000 = 100. A
         // resolution of zero would throw DivideByZeroException.
-        int num = 5600000 / this.m_parent.Resolution;
+        int maximumFromResolution = 5600000 / this.m_parent.Resolution;
         // The cap is the smaller of 20000 / max IT (rounded) and the resolution limit, but never
         // below 20. With max IT 100 ms and internal resolution 70000, min(200, 80) = 80; with max
         // IT 2000 ms it is max(min(10, 80), 20) = 20. A max IT of zero would throw here.
-        return Math.Max(Math.Min((int)Math.Round(20000.0M / this.m_parent.MaxInjectTime, 0, MidpointRounding.AwayFromZero), num), 20);
+        return Math.Max(Math.Min((int)Math.Round(20000.0M / this.m_parent.MaxInjectTime, 0, MidpointRounding.AwayFromZero), maximumFromResolution), 20);
       }
     }
 
@@ -313,7 +312,7 @@ namespace Brimerel.MethodEditor.Freya.TopN
       {
         // The grid shows the stored resolution scaled by 0.714285… (5/7), rounded half away from
         // zero. Stored 70000 shows as 50000, and stored 280000 shows as 200000.
-        return Math.Round((decimal)this.m_parent.Resolution * 0.7142857142857142857142857143M, 0, MidpointRounding.AwayFromZero);
+        return Math.Round(this.m_parent.Resolution * 0.7142857142857142857142857143M, 0, MidpointRounding.AwayFromZero);
       }
       set
       {
@@ -674,7 +673,7 @@ namespace Brimerel.MethodEditor.Freya.TopN
           return 0.0M;
         // Threshold = underfill% × AGC target / max IT (ms) × 1000. For example, 1% × 100000 / 100
         // ms × 1000 = 10000.
-        return this.m_parent.UnderfillRatio / 100.0M * (decimal)this.AgcTargetMsMs / this.MaxInjectTimeMsMs * 1000.0M;
+        return this.m_parent.UnderfillRatio / 100.0M * this.AgcTargetMsMs / this.MaxInjectTimeMsMs * 1000.0M;
       }
     }
 
