@@ -232,8 +232,8 @@ namespace Brimerel.MethodEditor.Freya.TopN
       XmlNode result = base.Serialize(parent);
       if (HcdEnergies.Count == 0)
       {
-        // With no energies, a legacy Fragmentation_HCD value of 0 is written. Line 226 turns that
-        // single 0 back into an empty list on load.
+        // With no energies, a legacy Fragmentation_HCD value of 0 is written. DeserializeValues
+        // turns that single 0 back into an empty list on load.
         var obsolete = Toolbox.SerializeToolbox.Encapsulate("Fragmentation_HCD", 0m);
         Toolbox.SerializeToolbox.Serialize(result, new[] { obsolete });
       }
